@@ -7,10 +7,15 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using Avalonia.Styling;
 using AutoMouseMove.Services;
+using AutoMouseMove.Services.Licensing;
+using AutoMouseMove.Services.Updates;
 using AutoMouseMove.ViewModels;
 using AutoMouseMove.Views;
 using CalbeRo.Licensing;
 using CalbeRo.Telemetry;
+using Licensing.Models;
+using Licensing.Services.V2;
+using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Linq;
 
@@ -45,9 +50,15 @@ public partial class App : Application
         ("SuccessBrush", "SuccessColor"),
     ];
 
+    /// <summary>The app's services; null until OnFrameworkInitializationCompleted builds them.</summary>
+    public static IServiceProvider? Services { get; private set; }
+
     public override void Initialize()
     {
         AvaloniaXamlLoader.Load(this);
+        // Registers the palette colours that AddThemeResources reads. Nothing here resolves a
+        // service, so no provider exists yet.
+        PopulateLayout(null!);
         // Must follow Load, because the colour keys that CreateBrush looks up come from the loaded
         // XAML resources.
         AddThemeResources();
@@ -58,45 +69,79 @@ public partial class App : Application
         // Initialize CalbeRo shared licensing
         CalbeRoLicense.Initialize(
             productId: "AutoMouseMove",
-            currentVersion: UpdateService.CurrentVersion,
+            currentVersion: UpdateChecker.CurrentVersion,
             appDataFolderName: "AutoMouseMove",
             makeRequest: SendLicenseRequest);
 
         // Initialize CalbeRo shared telemetry (anonymous usage data)
         CalbeRoTelemetry.Initialize(
             productId: "AutoMouseMove",
-            productVersion: UpdateService.CurrentVersion.ToString(),
+            productVersion: UpdateChecker.CurrentVersion.ToString(),
             appDataFolder: CalbeRoLicense.LocalAppData);
 
         // Loaded before the view model and window are created.
         ConfigService.Load();
 
+        Services = new ServiceCollection()
+            .AddSingleton(CalbeRoTelemetry.Client)
+            .AddSingleton(new LicenseConfiguration())
+            .AddSingleton<SubscriptionManagerV2>()
+            .AddSingleton<ILicensePort, SubscriptionLicensePort>()
+            .AddTransient<LicenseViewModel>()
+            .BuildServiceProvider();
+
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
             DisableAvaloniaDataAnnotationValidation();
 
-            var vm = new MainViewModel();
-            desktop.MainWindow = new MainWindow
+            var window = new MainWindow();
+            window.BringToFront = () => ShowMainWindow(window);
+            // The lifetime shows the window at start; that first show checks the licence as a
+            // tray open does.
+            EventHandler? firstShow = null;
+            firstShow = (_, _) =>
             {
-                DataContext = vm
+                window.Opened -= firstShow;
+                _ = window.OnWindowOpenedAsync();
             };
-
-            // The new process is started before Shutdown. If ProcessPath is null, the app just
-            // exits without relaunching.
-            vm.UpdateCommand.RequestRestart += (_, _) =>
-            {
-                var exe = Environment.ProcessPath;
-                if (exe is not null)
-                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
-                    {
-                        FileName = exe,
-                        UseShellExecute = true
-                    });
-                desktop.Shutdown();
-            };
+            window.Opened += firstShow;
+            desktop.MainWindow = window;
         }
 
         base.OnFrameworkInitializationCompleted();
+    }
+
+    private static void ShowMainWindow(MainWindow window)
+    {
+        window.Show();
+        if (window.WindowState == WindowState.Minimized)
+            window.WindowState = WindowState.Normal;
+        window.Activate();
+        _ = window.OnWindowOpenedAsync();
+    }
+
+    private void TrayIcon_OnClicked(object? sender, EventArgs e) => ShowMainWindow();
+
+    private void OpenMenuItem_OnClick(object? sender, EventArgs e) => ShowMainWindow();
+
+    private void ShowMainWindow()
+    {
+        if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime { MainWindow: MainWindow window })
+            ShowMainWindow(window);
+    }
+
+    private void QuitMenuItem_OnClick(object? sender, EventArgs e)
+    {
+        if (ApplicationLifetime is not IClassicDesktopStyleApplicationLifetime desktop)
+            return;
+        // Closing the window only hides it, so Quit ends the measured automation and the
+        // keep-awake itself before shutting down.
+        if (desktop.MainWindow is MainWindow window)
+        {
+            window.EmitFeatureCompletedIfRunning();
+            window.ReleaseKeepAwake();
+        }
+        desktop.Shutdown();
     }
 
     private void AddThemeResources()

@@ -13,6 +13,7 @@ using Avalonia.Media.Immutable;
 using Avalonia.Platform;
 using Avalonia.Styling;
 using Avalonia.Themes.Fluent;
+using Path = Avalonia.Controls.Shapes.Path;
 
 namespace AutoMouseMove {
     public partial class App : Avalonia.Application {

@@ -26,13 +26,13 @@ public partial class LicenseWindow : Window
             {
                 // TextBlocks have no Command, so links are wired by hand; missing ones are
                 // skipped.
-                if (FindControl<TextBlock>("LinkForgotPassword") is { } forgotPassword)
+                if (this.FindControl<TextBlock>("LinkForgotPassword") is { } forgotPassword)
                     forgotPassword.PointerPressed += (_, _) => vm.OpenForgotPasswordCommand.Execute(null);
-                if (FindControl<TextBlock>("LinkCreateAccount") is { } createAccount)
+                if (this.FindControl<TextBlock>("LinkCreateAccount") is { } createAccount)
                     createAccount.PointerPressed += (_, _) => vm.OpenCreateAccountCommand.Execute(null);
-                if (FindControl<TextBlock>("LinkSubscribe") is { } subscribe)
+                if (this.FindControl<TextBlock>("LinkSubscribe") is { } subscribe)
                     subscribe.PointerPressed += (_, _) => vm.OpenSubscribeCommand.Execute(null);
-                if (FindControl<TextBlock>("LinkAccount") is { } account)
+                if (this.FindControl<TextBlock>("LinkAccount") is { } account)
                     account.PointerPressed += (_, _) => vm.OpenAccountCommand.Execute(null);
 
                 // Awaited last so links already respond while loading.
