@@ -12,7 +12,8 @@ internal sealed class AppPreferences
 
     /// <summary>Resolved on every call, so it follows the user's app-data folder.</summary>
     public static string DefaultPath => Path.Combine(
-        Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "AutoMouseMove", "settings.json");
+        Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify),
+        "AutoMouseMove", "settings.json");
 
     public bool IsActive { get; set; } = true;
     public int EachMinutesMoving { get; set; } = 3;

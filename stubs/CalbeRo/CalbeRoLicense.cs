@@ -14,7 +14,8 @@ public static class CalbeRoLicense
         Func<string, string?, string?, HttpRequestMessage> makeRequest)
     {
         LocalAppData = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), appDataFolderName);
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify),
+            appDataFolderName);
         // The product, version and request factory would reach the licence server; this stand-in
         // has none to reach.
     }

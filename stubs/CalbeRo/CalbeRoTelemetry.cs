@@ -28,10 +28,20 @@ public static class CalbeRoTelemetry
             if (path is null)
                 return;
             var line = JsonSerializer.Serialize(new { time = DateTime.UtcNow, product, version, category, action, data });
-            lock (_gate)
+            // Telemetry never fails the caller: an event that can't be written is dropped.
+            try
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(path)!);
-                File.AppendAllText(path, line + Environment.NewLine);
+                lock (_gate)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(path)!);
+                    File.AppendAllText(path, line + Environment.NewLine);
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
             }
         }
     }
