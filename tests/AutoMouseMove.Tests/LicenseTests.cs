@@ -228,7 +228,7 @@ public class LicenseViewModelTests
     [AvaloniaFact]
     public async Task Sign_in_is_refused_counts_attempts_and_locks_out_on_the_fifth()
     {
-        File.Delete(AppPreferences.DefaultPath);
+        new AppPreferences().Save(AppPreferences.DefaultPath);
         var vm = Refusing();
         await vm.LoadLicenseInfoCommand.ExecuteAsync(null);
         Assert.Equal("No license found", vm.LicenseStatusText);
@@ -252,7 +252,7 @@ public class LicenseViewModelTests
         Assert.Equal("Too many failed attempts. Please wait 5 minutes.", messages[4]);
         Assert.StartsWith("Too many failed attempts. Please wait ", messages[5]);
         Assert.Equal(5, AppPreferences.Load(AppPreferences.DefaultPath).FailedLoginAttempts);
-        File.Delete(AppPreferences.DefaultPath);
+        new AppPreferences().Save(AppPreferences.DefaultPath);
     }
 
     [AvaloniaFact]
