@@ -117,7 +117,6 @@ public partial class App : Application
         if (window.WindowState == WindowState.Minimized)
             window.WindowState = WindowState.Normal;
         window.Activate();
-        _ = window.OnWindowOpenedAsync();
     }
 
     private void TrayIcon_OnClicked(object? sender, EventArgs e) => ShowMainWindow();
@@ -127,7 +126,11 @@ public partial class App : Application
     private void ShowMainWindow()
     {
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime { MainWindow: MainWindow window })
+        {
             ShowMainWindow(window);
+            // A tray open checks the licence; BringToFront (before the License window) only shows.
+            _ = window.OnWindowOpenedAsync();
+        }
     }
 
     private void QuitMenuItem_OnClick(object? sender, EventArgs e)

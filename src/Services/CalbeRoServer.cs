@@ -2,7 +2,7 @@ namespace AutoMouseMove.Services;
 
 /// <summary>
 /// Where the maker's servers are reached. Unset, addresses and titles stay as written; with
-/// ConfigService.Server set, they go to that host and every window names it.
+/// ConfigService.Server set, they go to that host and the main and License windows name it.
 /// </summary>
 internal static class CalbeRoServer
 {

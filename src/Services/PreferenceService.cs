@@ -24,7 +24,7 @@ public class PreferenceService
         // May be null, so every use goes through ?.
         _logger = logger!;
         
-        var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+        var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify);
 
         _preferencesPath = Path.Combine(appDataPath, "AutoMouseMove", "preferences.json");
 

@@ -17,6 +17,7 @@ internal sealed class X11Session : IMouseMover, ICursorPosition, IKeepAwakeServi
     private readonly Lock _gate = new();
     private IntPtr _display;
     private bool _opened;
+    private bool _suspended;
 
     public bool MoveBy(int dx, int dy) => With(false, d =>
     {
@@ -45,6 +46,11 @@ internal sealed class X11Session : IMouseMover, ICursorPosition, IKeepAwakeServi
 
     private void Suspend(bool suspend) => With(0, d =>
     {
+        // The server counts suspensions per client, so a repeated Enable would need as many
+        // Disables; only a change is sent, which makes both safe to repeat, as on the other systems.
+        if (_suspended == suspend)
+            return 0;
+        _suspended = suspend;
         XScreenSaverSuspend(d, suspend);
         return XFlush(d);
     });

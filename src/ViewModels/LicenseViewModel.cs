@@ -17,7 +17,7 @@ namespace AutoMouseMove.ViewModels;
 public partial class LicenseViewModel : ObservableObject
 {
     private readonly string _appDataDir = Path.Combine(
-        Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+        Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify),
         "AutoMouseMove");
 
     private readonly SubscriptionManagerV2? _subscriptionManager;

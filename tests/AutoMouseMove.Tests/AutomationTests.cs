@@ -79,6 +79,9 @@ public class AutomationTests
 
         minutes.Value = 2;
         Assert.Equal(2, rig.Prefs.EachMinutesMoving);
+        // A typed fraction counts as the box shows it.
+        minutes.Value = 2.6m;
+        Assert.Equal(3, rig.Prefs.EachMinutesMoving);
     }
 
     [AvaloniaFact]

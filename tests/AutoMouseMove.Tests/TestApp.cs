@@ -3,6 +3,8 @@ using Avalonia;
 using Avalonia.Headless;
 
 [assembly: AvaloniaTestApplication(typeof(AutoMouseMove.Tests.TestApp))]
+// Some tests change environment variables (HOME folders, PATH) or the app lifetime for a moment.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace AutoMouseMove.Tests;
 

@@ -6,13 +6,18 @@ using AutoMouseMove.Services.Updates;
 using AutoMouseMove.Views;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
 
 namespace AutoMouseMove.Tests;
 
 public class UpdateTests
 {
     private static UpdateInfo Newer(string version) =>
-        new() { LatestVersion = version, CurrentVersion = "1.0.0", Changelog = new UpdateChangelog { Version = version, Text = "Notes" } };
+        new()
+        {
+            LatestVersion = version, CurrentVersion = "1.0.0", BlogPageUrl = "https://vendor.example/AutoMouseMove/download",
+            Changelog = new UpdateChangelog { Version = version, Text = "Notes" },
+        };
 
     [AvaloniaFact]
     public async Task A_newer_version_shows_the_banner_and_opens_the_dialog_once()
@@ -33,6 +38,19 @@ public class UpdateTests
         window.ShowUpdateDetails();
         Assert.NotNull(window.OpenUpdateDialog);
         Assert.Equal(MainWindow.UpdateCheckInterval, window.UpdateTimerInterval);
+
+        // "Open download page" where no browser can be started closes the dialog and nothing more.
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", "");
+        try
+        {
+            Rig.Find<Button>(window.OpenUpdateDialog!, "DownloadButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
+        Assert.Null(window.OpenUpdateDialog);
     }
 
     [AvaloniaFact]
@@ -153,5 +171,18 @@ public class PreferencesTests
         await loaded.LoadAsync();
         Assert.Equal(4, loaded.Get<int>("minutes"));
         Assert.Equal("none", loaded.Get("missing", "none"));
+
+        // Before the user's config folder exists, the file still goes there, not to the working folder.
+        var config = Path.Combine(Path.GetTempPath(), "amm-config-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+        try
+        {
+            await new PreferenceService().SaveAsync();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+        }
+        Assert.True(File.Exists(Path.Combine(config, "AutoMouseMove", "preferences.json")));
     }
 }

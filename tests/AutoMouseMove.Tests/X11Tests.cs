@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using AutoMouseMove.Services;
 
 namespace AutoMouseMove.Tests;
@@ -21,7 +22,54 @@ public class X11Tests
         var realIdle = new HumanMouseJiggler(OsServices.MouseMover, OsServices.IdleTime, OsServices.Cursor);
         Assert.Equal(JiggleOutcome.SkippedUserActive, await realIdle.JiggleAsync());
 
-        OsServices.KeepAwake.Enable();
-        OsServices.KeepAwake.Disable();
+        // Keep-awake holds off a one-second screen saver; a second Enable is undone by one Disable.
+        var display = XOpenDisplay(IntPtr.Zero);
+        XSetScreenSaver(display, 1, 0, 0, 0);
+        try
+        {
+            OsServices.KeepAwake.Enable();
+            OsServices.KeepAwake.Enable();
+            await Task.Delay(2500);
+            Assert.Equal(ScreenSaverOff, SaverState(display));
+            OsServices.KeepAwake.Disable();
+            await Task.Delay(2500);
+            Assert.Equal(ScreenSaverOn, SaverState(display));
+        }
+        finally
+        {
+            XSetScreenSaver(display, -1, -1, 2, 2);
+            XCloseDisplay(display);
+        }
     }
+
+    private const int ScreenSaverOff = 0, ScreenSaverOn = 1;
+
+    private static int SaverState(IntPtr display)
+    {
+        XScreenSaverQueryInfo(display, XDefaultRootWindow(display), out var info);
+        return info.State;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    private struct XScreenSaverInfo
+    {
+        public nuint Window;
+        public int State, Kind;
+        public nuint TilOrSince, Idle, EventMask;
+    }
+
+    [DllImport("libX11.so.6")]
+    private static extern IntPtr XOpenDisplay(IntPtr name);
+
+    [DllImport("libX11.so.6")]
+    private static extern int XCloseDisplay(IntPtr display);
+
+    [DllImport("libX11.so.6")]
+    private static extern nuint XDefaultRootWindow(IntPtr display);
+
+    [DllImport("libX11.so.6")]
+    private static extern int XSetScreenSaver(IntPtr display, int timeout, int interval, int preferBlanking, int allowExposures);
+
+    [DllImport("libXss.so.1")]
+    private static extern int XScreenSaverQueryInfo(IntPtr display, nuint drawable, out XScreenSaverInfo info);
 }
