@@ -41,66 +41,66 @@ public partial class App
 
     private IReadOnlyList<SolidColorBrush>? _themeBrushes;
 
-    // The deferred factories that PopulateLayout registers, in its order. Build_1–18 are the
-    // ThemeBrushes entries (OutlineBrush takes BorderColor); Build_33–53 take CreateThemeBrushes
-    // by position, built once and shared.
-    private object Build_1(IServiceProvider? _) => CreateBrush(ThemeBrushes[0].ColorKey);
-    private object Build_2(IServiceProvider? _) => CreateBrush(ThemeBrushes[1].ColorKey);
-    private object Build_3(IServiceProvider? _) => CreateBrush(ThemeBrushes[2].ColorKey);
-    private object Build_4(IServiceProvider? _) => CreateBrush(ThemeBrushes[3].ColorKey);
-    private object Build_5(IServiceProvider? _) => CreateBrush(ThemeBrushes[4].ColorKey);
-    private object Build_6(IServiceProvider? _) => CreateBrush(ThemeBrushes[5].ColorKey);
-    private object Build_7(IServiceProvider? _) => CreateBrush(ThemeBrushes[6].ColorKey);
-    private object Build_8(IServiceProvider? _) => CreateBrush(ThemeBrushes[7].ColorKey);
-    private object Build_9(IServiceProvider? _) => CreateBrush(ThemeBrushes[8].ColorKey);
-    private object Build_10(IServiceProvider? _) => CreateBrush(ThemeBrushes[9].ColorKey);
-    private object Build_11(IServiceProvider? _) => CreateBrush(ThemeBrushes[10].ColorKey);
-    private object Build_12(IServiceProvider? _) => CreateBrush(ThemeBrushes[11].ColorKey);
-    private object Build_13(IServiceProvider? _) => CreateBrush(ThemeBrushes[12].ColorKey);
-    private object Build_14(IServiceProvider? _) => CreateBrush(ThemeBrushes[13].ColorKey);
-    private object Build_15(IServiceProvider? _) => CreateBrush(ThemeBrushes[14].ColorKey);
-    private object Build_16(IServiceProvider? _) => CreateBrush(ThemeBrushes[15].ColorKey);
-    private object Build_17(IServiceProvider? _) => CreateBrush(ThemeBrushes[16].ColorKey);
-    private object Build_18(IServiceProvider? _) => CreateBrush(ThemeBrushes[17].ColorKey);
-    private object Build_19(IServiceProvider? _) => new FontFamily(XamlBaseUri, "avares://AutoMouseMove/Assets/Fonts#Hanken Grotesk");
-    private object Build_20(IServiceProvider? _) => new FontFamily(XamlBaseUri, "avares://AutoMouseMove/Assets/Fonts#Bricolage Grotesque");
+    // The deferred factories that PopulateLayout registers, each named by its key and in its
+    // order. BuildBgBrush to BuildSuccessBrush are the ThemeBrushes entries (OutlineBrush takes
+    // BorderColor); the CheckBox and TextControl brushes take CreateThemeBrushes by position,
+    // built once and shared.
+    private object BuildBgBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[0].ColorKey);
+    private object BuildSurfaceBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[1].ColorKey);
+    private object BuildRaisedBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[2].ColorKey);
+    private object BuildSunkenBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[3].ColorKey);
+    private object BuildOutlineBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[4].ColorKey);
+    private object BuildBorderSubtleBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[5].ColorKey);
+    private object BuildBorderTagBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[6].ColorKey);
+    private object BuildTextBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[7].ColorKey);
+    private object BuildTextSecondaryBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[8].ColorKey);
+    private object BuildTextMutedBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[9].ColorKey);
+    private object BuildAccentBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[10].ColorKey);
+    private object BuildAccentHoverBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[11].ColorKey);
+    private object BuildAccentPressedBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[12].ColorKey);
+    private object BuildOnAccentBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[13].ColorKey);
+    private object BuildAccentBadgeBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[14].ColorKey);
+    private object BuildDangerBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[15].ColorKey);
+    private object BuildDangerBadgeBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[16].ColorKey);
+    private object BuildSuccessBrush(IServiceProvider? _) => CreateBrush(ThemeBrushes[17].ColorKey);
+    private object BuildBodyFont(IServiceProvider? _) => new FontFamily(XamlBaseUri, "avares://AutoMouseMove/Assets/Fonts#Hanken Grotesk");
+    private object BuildDisplayFont(IServiceProvider? _) => new FontFamily(XamlBaseUri, "avares://AutoMouseMove/Assets/Fonts#Bricolage Grotesque");
     // ToggleSwitch: the accent ramp with on-accent knobs when on; sunken or raised fill, a tag
     // stroke and a muted knob when off.
-    private object Build_21(IServiceProvider? _) => CreateBrush("AccentColor");
-    private object Build_22(IServiceProvider? _) => CreateBrush("AccentHoverColor");
-    private object Build_23(IServiceProvider? _) => CreateBrush("AccentPressedColor");
-    private object Build_24(IServiceProvider? _) => CreateBrush("OnAccentColor");
-    private object Build_25(IServiceProvider? _) => CreateBrush("OnAccentColor");
-    private object Build_26(IServiceProvider? _) => CreateBrush("OnAccentColor");
-    private object Build_27(IServiceProvider? _) => CreateBrush("SunkenColor");
-    private object Build_28(IServiceProvider? _) => CreateBrush("RaisedColor");
-    private object Build_29(IServiceProvider? _) => CreateBrush("BorderTagColor");
-    private object Build_30(IServiceProvider? _) => CreateBrush("BorderTagColor");
-    private object Build_31(IServiceProvider? _) => CreateBrush("TextMutedColor");
-    private object Build_32(IServiceProvider? _) => CreateBrush("TextMutedColor");
-    private object Build_33(IServiceProvider? _) => ThemeBrush(0);
-    private object Build_34(IServiceProvider? _) => ThemeBrush(1);
-    private object Build_35(IServiceProvider? _) => ThemeBrush(2);
-    private object Build_36(IServiceProvider? _) => ThemeBrush(3);
-    private object Build_37(IServiceProvider? _) => ThemeBrush(4);
-    private object Build_38(IServiceProvider? _) => ThemeBrush(5);
-    private object Build_39(IServiceProvider? _) => ThemeBrush(6);
-    private object Build_40(IServiceProvider? _) => ThemeBrush(7);
-    private object Build_41(IServiceProvider? _) => ThemeBrush(8);
-    private object Build_42(IServiceProvider? _) => ThemeBrush(9);
-    private object Build_43(IServiceProvider? _) => ThemeBrush(10);
-    private object Build_44(IServiceProvider? _) => ThemeBrush(11);
-    private object Build_45(IServiceProvider? _) => ThemeBrush(12);
-    private object Build_46(IServiceProvider? _) => ThemeBrush(13);
-    private object Build_47(IServiceProvider? _) => ThemeBrush(14);
-    private object Build_48(IServiceProvider? _) => ThemeBrush(15);
-    private object Build_49(IServiceProvider? _) => ThemeBrush(16);
-    private object Build_50(IServiceProvider? _) => ThemeBrush(17);
-    private object Build_51(IServiceProvider? _) => ThemeBrush(18);
-    private object Build_52(IServiceProvider? _) => ThemeBrush(19);
-    private object Build_53(IServiceProvider? _) => ThemeBrush(20);
-    private object Build_54(IServiceProvider? _) => CreateHighlightBrush();
-    private object Build_55(IServiceProvider? _) => CreateOutlineBorder();
+    private object BuildToggleSwitchFillOn(IServiceProvider? _) => CreateBrush("AccentColor");
+    private object BuildToggleSwitchFillOnPointerOver(IServiceProvider? _) => CreateBrush("AccentHoverColor");
+    private object BuildToggleSwitchFillOnPressed(IServiceProvider? _) => CreateBrush("AccentPressedColor");
+    private object BuildToggleSwitchKnobFillOn(IServiceProvider? _) => CreateBrush("OnAccentColor");
+    private object BuildToggleSwitchKnobFillOnPointerOver(IServiceProvider? _) => CreateBrush("OnAccentColor");
+    private object BuildToggleSwitchKnobFillOnPressed(IServiceProvider? _) => CreateBrush("OnAccentColor");
+    private object BuildToggleSwitchFillOff(IServiceProvider? _) => CreateBrush("SunkenColor");
+    private object BuildToggleSwitchFillOffPointerOver(IServiceProvider? _) => CreateBrush("RaisedColor");
+    private object BuildToggleSwitchStrokeOff(IServiceProvider? _) => CreateBrush("BorderTagColor");
+    private object BuildToggleSwitchStrokeOffPointerOver(IServiceProvider? _) => CreateBrush("BorderTagColor");
+    private object BuildToggleSwitchKnobFillOff(IServiceProvider? _) => CreateBrush("TextMutedColor");
+    private object BuildToggleSwitchKnobFillOffPointerOver(IServiceProvider? _) => CreateBrush("TextMutedColor");
+    private object BuildCheckBoxCheckBackgroundFillChecked(IServiceProvider? _) => ThemeBrush(0);
+    private object BuildCheckBoxCheckBackgroundFillCheckedPointerOver(IServiceProvider? _) => ThemeBrush(1);
+    private object BuildCheckBoxCheckBackgroundFillCheckedPressed(IServiceProvider? _) => ThemeBrush(2);
+    private object BuildCheckBoxCheckBackgroundStrokeChecked(IServiceProvider? _) => ThemeBrush(3);
+    private object BuildCheckBoxCheckGlyphForegroundChecked(IServiceProvider? _) => ThemeBrush(4);
+    private object BuildCheckBoxCheckGlyphForegroundCheckedPointerOver(IServiceProvider? _) => ThemeBrush(5);
+    private object BuildCheckBoxCheckGlyphForegroundCheckedPressed(IServiceProvider? _) => ThemeBrush(6);
+    private object BuildCheckBoxCheckBackgroundFillUnchecked(IServiceProvider? _) => ThemeBrush(7);
+    private object BuildCheckBoxCheckBackgroundStrokeUnchecked(IServiceProvider? _) => ThemeBrush(8);
+    private object BuildTextControlBackground(IServiceProvider? _) => ThemeBrush(9);
+    private object BuildTextControlBackgroundPointerOver(IServiceProvider? _) => ThemeBrush(10);
+    private object BuildTextControlBackgroundFocused(IServiceProvider? _) => ThemeBrush(11);
+    private object BuildTextControlBorderBrush(IServiceProvider? _) => ThemeBrush(12);
+    private object BuildTextControlBorderBrushPointerOver(IServiceProvider? _) => ThemeBrush(13);
+    private object BuildTextControlBorderBrushFocused(IServiceProvider? _) => ThemeBrush(14);
+    private object BuildTextControlForeground(IServiceProvider? _) => ThemeBrush(15);
+    private object BuildTextControlForegroundPointerOver(IServiceProvider? _) => ThemeBrush(16);
+    private object BuildTextControlForegroundFocused(IServiceProvider? _) => ThemeBrush(17);
+    private object BuildTextControlPlaceholderForeground(IServiceProvider? _) => ThemeBrush(18);
+    private object BuildTextControlPlaceholderForegroundPointerOver(IServiceProvider? _) => ThemeBrush(19);
+    private object BuildTextControlPlaceholderForegroundFocused(IServiceProvider? _) => ThemeBrush(20);
+    private object BuildTextControlSelectionHighlightColor(IServiceProvider? _) => CreateHighlightBrush();
 
     private SolidColorBrush ThemeBrush(int index) => (_themeBrushes ??= CreateThemeBrushes())[index];
 

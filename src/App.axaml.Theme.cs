@@ -31,98 +31,98 @@ namespace AutoMouseMove {
             var resources = (ResourceDictionary)Resources;
             // Each value is a packed ARGB word with alpha in the top byte, so every colour here is
             // fully opaque.
-            resources.Add("BgColor", Color.FromUInt32(4279177751u));
-            resources.Add("SurfaceColor", Color.FromUInt32(4279704354u));
-            resources.Add("RaisedColor", Color.FromUInt32(4280230957u));
-            resources.Add("SunkenColor", Color.FromUInt32(4279375131u));
-            resources.Add("BorderColor", Color.FromUInt32(4280954939u));
+            resources.Add("BgColor", Color.FromUInt32(0xFF0F1217));
+            resources.Add("SurfaceColor", Color.FromUInt32(0xFF171B22));
+            resources.Add("RaisedColor", Color.FromUInt32(0xFF1F242D));
+            resources.Add("SunkenColor", Color.FromUInt32(0xFF12151B));
+            resources.Add("BorderColor", Color.FromUInt32(0xFF2A303B));
             // Shares its value with RaisedColor, so retinting one of the two leaves the other
             // unchanged.
-            resources.Add("BorderSubtleColor", Color.FromUInt32(4280230957u));
-            resources.Add("BorderTagColor", Color.FromUInt32(4282008144u));
-            resources.Add("TextColor", Color.FromUInt32(4294111466u));
-            resources.Add("TextSecondaryColor", Color.FromUInt32(4291416026u));
-            resources.Add("TextMutedColor", Color.FromUInt32(4289113530u));
-            resources.Add("AccentColor", Color.FromUInt32(4294293565u));
-            resources.Add("AccentHoverColor", Color.FromUInt32(4294494306u));
-            resources.Add("AccentPressedColor", Color.FromUInt32(4292912431u));
-            resources.Add("OnAccentColor", Color.FromUInt32(4279702282u));
-            resources.Add("AccentBadgeColor", Color.FromUInt32(4281017362u));
-            resources.Add("DangerColor", Color.FromUInt32(4294941562u));
-            resources.Add("DangerBadgeColor", Color.FromUInt32(4281211927u));
-            resources.Add("SuccessColor", Color.FromUInt32(4286568114u));
+            resources.Add("BorderSubtleColor", Color.FromUInt32(0xFF1F242D));
+            resources.Add("BorderTagColor", Color.FromUInt32(0xFF3A4250));
+            resources.Add("TextColor", Color.FromUInt32(0xFFF2F0EA));
+            resources.Add("TextSecondaryColor", Color.FromUInt32(0xFFC9CFDA));
+            resources.Add("TextMutedColor", Color.FromUInt32(0xFFA6ADBA));
+            resources.Add("AccentColor", Color.FromUInt32(0xFFF5B83D));
+            resources.Add("AccentHoverColor", Color.FromUInt32(0xFFF8C862));
+            resources.Add("AccentPressedColor", Color.FromUInt32(0xFFE0A52F));
+            resources.Add("OnAccentColor", Color.FromUInt32(0xFF17130A));
+            resources.Add("AccentBadgeColor", Color.FromUInt32(0xFF2B2412));
+            resources.Add("DangerColor", Color.FromUInt32(0xFFFF9B7A));
+            resources.Add("DangerBadgeColor", Color.FromUInt32(0xFF2E1C17));
+            resources.Add("SuccessColor", Color.FromUInt32(0xFF7FD6B2));
             // Deferred entries run their factory on first lookup rather than at registration. A
             // StaticResource call below that names one of these keys is what triggers the factory,
-            // so each Build_n has to be able to run at that point.
-            resources.AddDeferred("BgBrush", Build_1);
-            resources.AddDeferred("SurfaceBrush", Build_2);
-            resources.AddDeferred("RaisedBrush", Build_3);
-            resources.AddDeferred("SunkenBrush", Build_4);
+            // so each Build method has to be able to run at that point.
+            resources.AddDeferred("BgBrush", BuildBgBrush);
+            resources.AddDeferred("SurfaceBrush", BuildSurfaceBrush);
+            resources.AddDeferred("RaisedBrush", BuildRaisedBrush);
+            resources.AddDeferred("SunkenBrush", BuildSunkenBrush);
             // The brush key is OutlineBrush even though the colour key is BorderColor; styles
             // below refer to OutlineBrush.
-            resources.AddDeferred("OutlineBrush", Build_5);
-            resources.AddDeferred("BorderSubtleBrush", Build_6);
-            resources.AddDeferred("BorderTagBrush", Build_7);
-            resources.AddDeferred("TextBrush", Build_8);
-            resources.AddDeferred("TextSecondaryBrush", Build_9);
-            resources.AddDeferred("TextMutedBrush", Build_10);
-            resources.AddDeferred("AccentBrush", Build_11);
-            resources.AddDeferred("AccentHoverBrush", Build_12);
-            resources.AddDeferred("AccentPressedBrush", Build_13);
-            resources.AddDeferred("OnAccentBrush", Build_14);
-            resources.AddDeferred("AccentBadgeBrush", Build_15);
-            resources.AddDeferred("DangerBrush", Build_16);
-            resources.AddDeferred("DangerBadgeBrush", Build_17);
-            resources.AddDeferred("SuccessBrush", Build_18);
-            resources.AddDeferred("BodyFont", Build_19);
-            resources.AddDeferred("DisplayFont", Build_20);
+            resources.AddDeferred("OutlineBrush", BuildOutlineBrush);
+            resources.AddDeferred("BorderSubtleBrush", BuildBorderSubtleBrush);
+            resources.AddDeferred("BorderTagBrush", BuildBorderTagBrush);
+            resources.AddDeferred("TextBrush", BuildTextBrush);
+            resources.AddDeferred("TextSecondaryBrush", BuildTextSecondaryBrush);
+            resources.AddDeferred("TextMutedBrush", BuildTextMutedBrush);
+            resources.AddDeferred("AccentBrush", BuildAccentBrush);
+            resources.AddDeferred("AccentHoverBrush", BuildAccentHoverBrush);
+            resources.AddDeferred("AccentPressedBrush", BuildAccentPressedBrush);
+            resources.AddDeferred("OnAccentBrush", BuildOnAccentBrush);
+            resources.AddDeferred("AccentBadgeBrush", BuildAccentBadgeBrush);
+            resources.AddDeferred("DangerBrush", BuildDangerBrush);
+            resources.AddDeferred("DangerBadgeBrush", BuildDangerBadgeBrush);
+            resources.AddDeferred("SuccessBrush", BuildSuccessBrush);
+            resources.AddDeferred("BodyFont", BuildBodyFont);
+            resources.AddDeferred("DisplayFont", BuildDisplayFont);
             // These keys carry the same values as AccentColor, AccentHoverColor and
             // AccentPressedColor so Fluent controls that read the system accent ramp match the app
             // accent. Changing the accent means editing both places.
-            resources.Add("SystemAccentColor", Color.FromUInt32(4294293565u));
-            resources.Add("SystemAccentColorLight1", Color.FromUInt32(4294494306u));
-            resources.Add("SystemAccentColorLight2", Color.FromUInt32(4294629000u));
-            resources.Add("SystemAccentColorLight3", Color.FromUInt32(4294763694u));
-            resources.Add("SystemAccentColorDark1", Color.FromUInt32(4292912431u));
-            resources.Add("SystemAccentColorDark2", Color.FromUInt32(4291071525u));
-            resources.Add("SystemAccentColorDark3", Color.FromUInt32(4289033756u));
+            resources.Add("SystemAccentColor", Color.FromUInt32(0xFFF5B83D));
+            resources.Add("SystemAccentColorLight1", Color.FromUInt32(0xFFF8C862));
+            resources.Add("SystemAccentColorLight2", Color.FromUInt32(0xFFFAD688));
+            resources.Add("SystemAccentColorLight3", Color.FromUInt32(0xFFFCE4AE));
+            resources.Add("SystemAccentColorDark1", Color.FromUInt32(0xFFE0A52F));
+            resources.Add("SystemAccentColorDark2", Color.FromUInt32(0xFFC48E25));
+            resources.Add("SystemAccentColorDark3", Color.FromUInt32(0xFFA5761C));
             // These keys replace the brushes that Fluent control templates look up by name, so
             // toggle switches, check boxes and text inputs pick up the palette without per-control
             // styles. They only take effect if the names match what the templates request.
-            resources.AddDeferred("ToggleSwitchFillOn", Build_21);
-            resources.AddDeferred("ToggleSwitchFillOnPointerOver", Build_22);
-            resources.AddDeferred("ToggleSwitchFillOnPressed", Build_23);
-            resources.AddDeferred("ToggleSwitchKnobFillOn", Build_24);
-            resources.AddDeferred("ToggleSwitchKnobFillOnPointerOver", Build_25);
-            resources.AddDeferred("ToggleSwitchKnobFillOnPressed", Build_26);
-            resources.AddDeferred("ToggleSwitchFillOff", Build_27);
-            resources.AddDeferred("ToggleSwitchFillOffPointerOver", Build_28);
-            resources.AddDeferred("ToggleSwitchStrokeOff", Build_29);
-            resources.AddDeferred("ToggleSwitchStrokeOffPointerOver", Build_30);
-            resources.AddDeferred("ToggleSwitchKnobFillOff", Build_31);
-            resources.AddDeferred("ToggleSwitchKnobFillOffPointerOver", Build_32);
-            resources.AddDeferred("CheckBoxCheckBackgroundFillChecked", Build_33);
-            resources.AddDeferred("CheckBoxCheckBackgroundFillCheckedPointerOver", Build_34);
-            resources.AddDeferred("CheckBoxCheckBackgroundFillCheckedPressed", Build_35);
-            resources.AddDeferred("CheckBoxCheckBackgroundStrokeChecked", Build_36);
-            resources.AddDeferred("CheckBoxCheckGlyphForegroundChecked", Build_37);
-            resources.AddDeferred("CheckBoxCheckGlyphForegroundCheckedPointerOver", Build_38);
-            resources.AddDeferred("CheckBoxCheckGlyphForegroundCheckedPressed", Build_39);
-            resources.AddDeferred("CheckBoxCheckBackgroundFillUnchecked", Build_40);
-            resources.AddDeferred("CheckBoxCheckBackgroundStrokeUnchecked", Build_41);
-            resources.AddDeferred("TextControlBackground", Build_42);
-            resources.AddDeferred("TextControlBackgroundPointerOver", Build_43);
-            resources.AddDeferred("TextControlBackgroundFocused", Build_44);
-            resources.AddDeferred("TextControlBorderBrush", Build_45);
-            resources.AddDeferred("TextControlBorderBrushPointerOver", Build_46);
-            resources.AddDeferred("TextControlBorderBrushFocused", Build_47);
-            resources.AddDeferred("TextControlForeground", Build_48);
-            resources.AddDeferred("TextControlForegroundPointerOver", Build_49);
-            resources.AddDeferred("TextControlForegroundFocused", Build_50);
-            resources.AddDeferred("TextControlPlaceholderForeground", Build_51);
-            resources.AddDeferred("TextControlPlaceholderForegroundPointerOver", Build_52);
-            resources.AddDeferred("TextControlPlaceholderForegroundFocused", Build_53);
-            resources.AddDeferred("TextControlSelectionHighlightColor", Build_54);
+            resources.AddDeferred("ToggleSwitchFillOn", BuildToggleSwitchFillOn);
+            resources.AddDeferred("ToggleSwitchFillOnPointerOver", BuildToggleSwitchFillOnPointerOver);
+            resources.AddDeferred("ToggleSwitchFillOnPressed", BuildToggleSwitchFillOnPressed);
+            resources.AddDeferred("ToggleSwitchKnobFillOn", BuildToggleSwitchKnobFillOn);
+            resources.AddDeferred("ToggleSwitchKnobFillOnPointerOver", BuildToggleSwitchKnobFillOnPointerOver);
+            resources.AddDeferred("ToggleSwitchKnobFillOnPressed", BuildToggleSwitchKnobFillOnPressed);
+            resources.AddDeferred("ToggleSwitchFillOff", BuildToggleSwitchFillOff);
+            resources.AddDeferred("ToggleSwitchFillOffPointerOver", BuildToggleSwitchFillOffPointerOver);
+            resources.AddDeferred("ToggleSwitchStrokeOff", BuildToggleSwitchStrokeOff);
+            resources.AddDeferred("ToggleSwitchStrokeOffPointerOver", BuildToggleSwitchStrokeOffPointerOver);
+            resources.AddDeferred("ToggleSwitchKnobFillOff", BuildToggleSwitchKnobFillOff);
+            resources.AddDeferred("ToggleSwitchKnobFillOffPointerOver", BuildToggleSwitchKnobFillOffPointerOver);
+            resources.AddDeferred("CheckBoxCheckBackgroundFillChecked", BuildCheckBoxCheckBackgroundFillChecked);
+            resources.AddDeferred("CheckBoxCheckBackgroundFillCheckedPointerOver", BuildCheckBoxCheckBackgroundFillCheckedPointerOver);
+            resources.AddDeferred("CheckBoxCheckBackgroundFillCheckedPressed", BuildCheckBoxCheckBackgroundFillCheckedPressed);
+            resources.AddDeferred("CheckBoxCheckBackgroundStrokeChecked", BuildCheckBoxCheckBackgroundStrokeChecked);
+            resources.AddDeferred("CheckBoxCheckGlyphForegroundChecked", BuildCheckBoxCheckGlyphForegroundChecked);
+            resources.AddDeferred("CheckBoxCheckGlyphForegroundCheckedPointerOver", BuildCheckBoxCheckGlyphForegroundCheckedPointerOver);
+            resources.AddDeferred("CheckBoxCheckGlyphForegroundCheckedPressed", BuildCheckBoxCheckGlyphForegroundCheckedPressed);
+            resources.AddDeferred("CheckBoxCheckBackgroundFillUnchecked", BuildCheckBoxCheckBackgroundFillUnchecked);
+            resources.AddDeferred("CheckBoxCheckBackgroundStrokeUnchecked", BuildCheckBoxCheckBackgroundStrokeUnchecked);
+            resources.AddDeferred("TextControlBackground", BuildTextControlBackground);
+            resources.AddDeferred("TextControlBackgroundPointerOver", BuildTextControlBackgroundPointerOver);
+            resources.AddDeferred("TextControlBackgroundFocused", BuildTextControlBackgroundFocused);
+            resources.AddDeferred("TextControlBorderBrush", BuildTextControlBorderBrush);
+            resources.AddDeferred("TextControlBorderBrushPointerOver", BuildTextControlBorderBrushPointerOver);
+            resources.AddDeferred("TextControlBorderBrushFocused", BuildTextControlBorderBrushFocused);
+            resources.AddDeferred("TextControlForeground", BuildTextControlForeground);
+            resources.AddDeferred("TextControlForegroundPointerOver", BuildTextControlForegroundPointerOver);
+            resources.AddDeferred("TextControlForegroundFocused", BuildTextControlForegroundFocused);
+            resources.AddDeferred("TextControlPlaceholderForeground", BuildTextControlPlaceholderForeground);
+            resources.AddDeferred("TextControlPlaceholderForegroundPointerOver", BuildTextControlPlaceholderForegroundPointerOver);
+            resources.AddDeferred("TextControlPlaceholderForegroundFocused", BuildTextControlPlaceholderForegroundFocused);
+            resources.AddDeferred("TextControlSelectionHighlightColor", BuildTextControlSelectionHighlightColor);
 
             // FluentTheme is added before the custom styles. When styles of equal specificity set
             // the same property, the one added later wins, which lets the styles below override
@@ -144,16 +144,16 @@ namespace AutoMouseMove {
             AddStyle(Classes<Border>("card"),
                 Set(Border.BackgroundProperty, StaticResource("SurfaceBrush")),
                 Set(Border.BorderBrushProperty, StaticResource("OutlineBrush")),
-                Set(Border.BorderThicknessProperty, new Thickness(1, 1, 1, 1)),
-                Set(Border.CornerRadiusProperty, new CornerRadius(16, 16, 16, 16)),
-                Set(Decorator.PaddingProperty, new Thickness(18, 18, 18, 18)));
+                Set(Border.BorderThicknessProperty, new Thickness(1)),
+                Set(Border.CornerRadiusProperty, new CornerRadius(16)),
+                Set(Decorator.PaddingProperty, new Thickness(18)));
 
             AddStyle(Classes<Border>("inset"),
                 Set(Border.BackgroundProperty, StaticResource("SunkenBrush")),
                 Set(Border.BorderBrushProperty, StaticResource("OutlineBrush")),
-                Set(Border.BorderThicknessProperty, new Thickness(1, 1, 1, 1)),
-                Set(Border.CornerRadiusProperty, new CornerRadius(10, 10, 10, 10)),
-                Set(Decorator.PaddingProperty, new Thickness(12, 12, 12, 12)));
+                Set(Border.BorderThicknessProperty, new Thickness(1)),
+                Set(Border.CornerRadiusProperty, new CornerRadius(10)),
+                Set(Decorator.PaddingProperty, new Thickness(12)));
 
             // Matches only a Border that has both classes. It sits after the plain "inset" style
             // so its border brush replaces the one set there.
@@ -168,7 +168,7 @@ namespace AutoMouseMove {
             AddStyle(Classes<Border>("brandDot"),
                 Set(Layoutable.WidthProperty, 12d),
                 Set(Layoutable.HeightProperty, 12d),
-                Set(Border.CornerRadiusProperty, new CornerRadius(6, 6, 6, 6)),
+                Set(Border.CornerRadiusProperty, new CornerRadius(6)),
                 Set(Border.BackgroundProperty, StaticResource("AccentBrush")),
                 Set(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center));
 
@@ -176,10 +176,10 @@ namespace AutoMouseMove {
             AddStyle(Classes<Border>("iconBadge"),
                 Set(Layoutable.WidthProperty, 44d),
                 Set(Layoutable.HeightProperty, 44d),
-                Set(Border.CornerRadiusProperty, new CornerRadius(22, 22, 22, 22)),
+                Set(Border.CornerRadiusProperty, new CornerRadius(22)),
                 Set(Border.BackgroundProperty, StaticResource("AccentBadgeBrush")),
                 Set(Border.BorderBrushProperty, StaticResource("BorderTagBrush")),
-                Set(Border.BorderThicknessProperty, new Thickness(1, 1, 1, 1)));
+                Set(Border.BorderThicknessProperty, new Thickness(1)));
 
             AddStyle(Classes<Border>("iconBadge", "danger"),
                 Set(Border.BackgroundProperty, StaticResource("DangerBadgeBrush")));
@@ -200,8 +200,8 @@ namespace AutoMouseMove {
             AddStyle(Classes<Border>("pill"),
                 Set(Border.BackgroundProperty, StaticResource("RaisedBrush")),
                 Set(Border.BorderBrushProperty, StaticResource("BorderTagBrush")),
-                Set(Border.BorderThicknessProperty, new Thickness(1, 1, 1, 1)),
-                Set(Border.CornerRadiusProperty, new CornerRadius(7, 7, 7, 7)),
+                Set(Border.BorderThicknessProperty, new Thickness(1)),
+                Set(Border.CornerRadiusProperty, new CornerRadius(7)),
                 Set(Decorator.PaddingProperty, new Thickness(8, 3, 8, 3)),
                 Set(Layoutable.VerticalAlignmentProperty, VerticalAlignment.Center));
 
@@ -296,13 +296,13 @@ namespace AutoMouseMove {
 
             AddStyle(Selectors.OfType<TextBox>(null),
                 Set(Layoutable.MinHeightProperty, 44d),
-                Set(TemplatedControl.CornerRadiusProperty, new CornerRadius(10, 10, 10, 10)),
+                Set(TemplatedControl.CornerRadiusProperty, new CornerRadius(10)),
                 Set(TextBox.VerticalContentAlignmentProperty, VerticalAlignment.Center),
                 Set(TemplatedControl.PaddingProperty, new Thickness(12, 0, 12, 0)));
 
             AddStyle(Selectors.OfType<NumericUpDown>(null),
                 Set(Layoutable.MinHeightProperty, 44d),
-                Set(TemplatedControl.CornerRadiusProperty, new CornerRadius(10, 10, 10, 10)),
+                Set(TemplatedControl.CornerRadiusProperty, new CornerRadius(10)),
                 Set(NumericUpDown.VerticalContentAlignmentProperty, VerticalAlignment.Center),
                 Set(TemplatedControl.FontWeightProperty, FontWeight.SemiBold));
 
@@ -328,12 +328,12 @@ namespace AutoMouseMove {
             // keep Fluent styling.
             AddStyle(Selectors.Or(Classes<Button>("primary"), Classes<Button>("secondary"), Classes<Button>("danger")),
                 Set(Layoutable.MinHeightProperty, 44d),
-                Set(TemplatedControl.CornerRadiusProperty, new CornerRadius(10, 10, 10, 10)),
+                Set(TemplatedControl.CornerRadiusProperty, new CornerRadius(10)),
                 Set(TemplatedControl.PaddingProperty, new Thickness(18, 0, 18, 0)),
                 Set(ContentControl.VerticalContentAlignmentProperty, VerticalAlignment.Center),
                 Set(ContentControl.HorizontalContentAlignmentProperty, HorizontalAlignment.Center),
-                Set(TemplatedControl.BorderThicknessProperty, new Thickness(1, 1, 1, 1)),
-                Set(Control.FocusAdornerProperty, new FuncTemplate<Control>(() => (Control)Build_55(serviceProvider))));
+                Set(TemplatedControl.BorderThicknessProperty, new Thickness(1)),
+                Set(Control.FocusAdornerProperty, new FuncTemplate<Control>(CreateOutlineBorder)));
 
             AddStyle(Classes<Button>("primary"),
                 Set(TemplatedControl.BackgroundProperty, StaticResource("AccentBrush")),
