@@ -32,10 +32,10 @@ public partial class LicenseViewModel : ObservableObject
     /// <summary>Fired when the user taps Subscribe (opens the browser).</summary>
     public event Action? SubscribeOpened;
 
-    /// <summary>Freemium gate copy (V5 spec §8.2) — app-specific price line.</summary>
+    /// <summary>Freemium gate copy — app-specific price line.</summary>
     public string OfferText => "AutoMouseMove: 3 € / month or 25 € / year — or the CalbeRo PRO subscription for all apps.";
 
-    /// <summary>Freemium gate copy (V5 spec §8.2) — device cap.</summary>
+    /// <summary>Freemium gate copy — device cap.</summary>
     public string DevicesNote => "One license covers up to 3 devices.";
 
     [ObservableProperty]
@@ -87,7 +87,7 @@ public partial class LicenseViewModel : ObservableObject
     [ObservableProperty]
     private bool _isConnectedUserVisible;
 
-    // State-aware trial/subscription action (mirrors Desktop Builder).
+    // State-aware trial/subscription action.
     [ObservableProperty]
     private bool _isSubscribeActionVisible;
 
@@ -98,7 +98,7 @@ public partial class LicenseViewModel : ObservableObject
     [ObservableProperty]
     private bool _isLoggingIn;
 
-    // Device-swap self-serve (V5 spec §7.5): visible only when SIGNED IN and an
+    // Device-swap self-serve: visible only when SIGNED IN and an
     // active subscription exists (no "current device" state exists client-side).
     [ObservableProperty]
     private bool _isReleaseActionVisible;
@@ -137,7 +137,7 @@ public partial class LicenseViewModel : ObservableObject
             // on network success — "no licence? subscribe" must always be visible.
             UpdateSubscriptionUI();
 
-            // Recover the licence/session badge without blocking startup (mirrors webapp/Desktop).
+            // Recover the licence/session badge without blocking startup.
             // A failed/slow call simply leaves the badge at its default until the next refresh.
             try
             {
@@ -151,7 +151,7 @@ public partial class LicenseViewModel : ObservableObject
             var licenseService = _subscriptionManager.V1.LicenseService;
             var license = await licenseService.GetCurrentLicenseReadOnlyAsync();
 
-            // isLicenseValidAsync revalidates against the server (the subscription may have lapsed).
+            // IsLicenseCurrentlyValidAsync revalidates against the server (the subscription may have lapsed).
             var isLicenseValid = await licenseService.IsLicenseCurrentlyValidAsync();
             IsLicenseValid = isLicenseValid;
             // This only switches the release action on. Switching it off is left to
@@ -293,7 +293,7 @@ public partial class LicenseViewModel : ObservableObject
                 // grant may have changed during login).
                 var license = await _subscriptionManager.V1.LicenseService.GetCurrentLicenseReadOnlyAsync();
 
-                // AUTHORITATIVE result (V5 spec §10.2): the refresh's 403 verdict wins over
+                // AUTHORITATIVE result: the refresh's 403 verdict wins over
                 // any stale local cache — never revive a lapsed/over-quota licence on login.
                 var licenseValid = await _subscriptionManager.V1.LicenseService.IsLicenseCurrentlyValidAsync();
                 IsLicenseValid = licenseValid;
