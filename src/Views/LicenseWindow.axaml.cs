@@ -39,7 +39,7 @@ public partial class LicenseWindow : Window
                 await vm.LoadLicenseInfoCommand.ExecuteAsync(null);
             }
         }
-        catch (System.Exception)
+        catch (Exception)
         {
             // Best-effort initialisation.
         }

@@ -59,8 +59,8 @@ public partial class UpdateAvailableDialog : Window
     internal static bool SameVersion(string? a, string? b)
     {
         // Compare '1.7.10' == '1.7.10.0'; fall back to a case-insensitive text comparison.
-        if (System.Version.TryParse(a?.Trim(), out var va)
-            && System.Version.TryParse(b?.Trim(), out var vb))
+        if (Version.TryParse(a?.Trim(), out var va)
+            && Version.TryParse(b?.Trim(), out var vb))
         {
             return Normalize(va) == Normalize(vb);
         }
